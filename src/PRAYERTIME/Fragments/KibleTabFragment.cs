@@ -20,7 +20,7 @@ namespace PrayerTime.Fragments
 		{
 			base.OnCreateView(inflater, container, savedInstanceState);
 
-			var root = inflater.Inflate(Resource.Layout.kibletabfragment, container, false);
+			var root = inflater.Inflate(Resource.Layout.KibleTabFragment, container, false);
 
 			root.Post(() =>
 			{
@@ -35,7 +35,7 @@ namespace PrayerTime.Fragments
 			var ilceBilgi = MainActivity.Instance.IlceBilgi;
 			// Reads the fragment's View, so it runs only after the view is created, which is why
 			// OnCreateView posts it.
-			var textViewKabeyeUzaklik = this.View.FindViewById<TextView>(Resource.Id.kibletabfragment_uzaklik);
+			var textViewKabeyeUzaklik = this.View.FindViewById<TextView>(Resource.Id.kibleFragment_kabeyeUzaklik_textView);
 			if (ilceBilgi.IlceKodu > 0 && ilceBilgi.KabeyeUzaklik > 0)
 			{
 				textViewKabeyeUzaklik.Text = string.Format("{0} Kâbeye {1} KM uzaklıkta!", ilceBilgi.IlceAdi, ilceBilgi.KabeyeUzaklik.ToString());
@@ -62,7 +62,7 @@ namespace PrayerTime.Fragments
 				var sensorEvent = this.SensorListener.LastEvent;
 				if (sensorEvent != null)
 				{
-					var sensorView = this.View.FindViewById<ImageView>(Resource.Id.kibletabfragment_sensorkibleview);
+					var sensorView = this.View.FindViewById<ImageView>(Resource.Id.kibleFragment_sensorImage_imageView);
 
 					// Values[0] is the azimuth in degrees; subtracting the qibla angle gives the
 					// needle offset. Example: azimuth 100, angle 150 gives -50, which is wrapped

@@ -17,10 +17,10 @@ namespace PrayerTime.Fragments
 		{
 			base.OnCreateView(inflater, container, savedInstanceState);
 
-			var root = inflater.Inflate(Resource.Layout.tesbihtabfragment, container, false);
-			var toplamTextView = root.FindViewById<TextView>(Resource.Id.tesbihtabfragment_toplam);
-			var artirTextView = root.FindViewById<TextView>(Resource.Id.tesbihtabfragment_artir);
-			var sifirlaTextView = root.FindViewById<TextView>(Resource.Id.tesbihtabfragment_sifirla);
+			var root = inflater.Inflate(Resource.Layout.TesbihTabFragment, container, false);
+			var toplamTextView = root.FindViewById<TextView>(Resource.Id.tesbihFragment_toplam_textView);
+			var artirTextView = root.FindViewById<TextView>(Resource.Id.tesbihFragment_step_button);
+			var sifirlaTextView = root.FindViewById<TextView>(Resource.Id.tesbihFragment_reset_button);
 
 			toplamTextView.Text = this.StepCounter.ToString();
 			toplamTextView.Click += (s, e) =>

@@ -65,7 +65,7 @@ namespace PrayerTime.Fragments
         {
             base.OnCreateView(inflater, container, savedInstanceState);
 
-            var v = inflater.Inflate(Resource.Layout.fragment_vakit, container, false);
+            var v = inflater.Inflate(Resource.Layout.VakitTabFragment, container, false);
             // Posted so the view exists as this fragment's View before SetIlceChanged reads it;
             // the timer starts only after the first load.
             v.Post(() =>
@@ -206,11 +206,11 @@ namespace PrayerTime.Fragments
             var isEnabled = ilceBilgi.IlceKodu > 0;
 
             // Shows the detail panel when a district is chosen, otherwise the no-data panel.
-            View.ToggleActiveView(isEnabled, Resource.Id.detail_panel, Resource.Id.no_data_panel);
+            View.ToggleActiveView(isEnabled, Resource.Id.vakitTabFragment_ilceFoundLayout, Resource.Id.vakitTabFragment_ilceNotFoundLayout);
 
             if (isEnabled)
             {
-                var ilceText = View.FindViewById<TextView>(Resource.Id.ilceTextView);
+                var ilceText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_aktifIlce_textView);
                 ilceText.Text = ilceBilgi.IlceAdi;
             }
 
@@ -226,20 +226,20 @@ namespace PrayerTime.Fragments
             // and the no-times panel shows until CheckVakitInfo loads data.
             var vakitBilgi = this.GetDayVakitBilgi(this.VakitBilgi, this.lastUpdateDate);
             var isEnabled = vakitBilgi != null;
-            View.ToggleActiveView(isEnabled, Resource.Id.vakit_panel, Resource.Id.novakit_panel);
+            View.ToggleActiveView(isEnabled, Resource.Id.vakitTabFragment_vakitFoundLayout, Resource.Id.vakitTabFragment_vakitNotFoundLayout);
 
             if (isEnabled)
             {
-                var miladiText = View.FindViewById<TextView>(Resource.Id.miladiTextView);
-                var hicriText = View.FindViewById<TextView>(Resource.Id.hicriTextView);
-                var imsakText = View.FindViewById<TextView>(Resource.Id.vakitImsakTextView);
-                var gunesText = View.FindViewById<TextView>(Resource.Id.vakitGunesTextView);
-                var ogleText = View.FindViewById<TextView>(Resource.Id.vakitOgleTextView);
-                var ikindiText = View.FindViewById<TextView>(Resource.Id.vakitIkindiTextView);
-                var aksamText = View.FindViewById<TextView>(Resource.Id.vakitAksamTextView);
-                var yatsiText = View.FindViewById<TextView>(Resource.Id.vakitYatsiTextView);
-                var gunesDogusText = View.FindViewById<TextView>(Resource.Id.vakitGunesDogusTextView);
-                var gunesBatisText = View.FindViewById<TextView>(Resource.Id.vakitGunesBatisTextView);
+                var miladiText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_vakitMiladi_textView);
+                var hicriText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_vakitHicri_textView);
+                var imsakText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_imsakVakti_textView);
+                var gunesText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_gunesVakti_textView);
+                var ogleText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_ogleVakti_textView);
+                var ikindiText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_ikindiVakti_textView);
+                var aksamText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_aksamVakti_textView);
+                var yatsiText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_yatsiVakti_textView);
+                var gunesDogusText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_gunesDogusVakti_textView);
+                var gunesBatisText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_gunesBatisVakti_textView);
 
                 miladiText.Text = vakitBilgi.MiladiTarihText;
                 hicriText.Text = vakitBilgi.HicriTarihText;
@@ -266,15 +266,15 @@ namespace PrayerTime.Fragments
             {
                 var kalanBilgi = Shared.ScreenHelper.GetKalanVakitBilgi(vakitBilgi);
 
-                var kalanVakitText = View.FindViewById<TextView>(Resource.Id.kalanVakitTextView);
-                var kalanSureText = View.FindViewById<TextView>(Resource.Id.kalanVakitSureTextView);
+                var kalanVakitText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_vakitCikmaText_textView);
+                var kalanSureText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_vakitKalanSure_textView);
 
-                var imsakText = View.FindViewById<TextView>(Resource.Id.vakitImsakTextView);
-                var gunesText = View.FindViewById<TextView>(Resource.Id.vakitGunesTextView);
-                var ogleText = View.FindViewById<TextView>(Resource.Id.vakitOgleTextView);
-                var ikindiText = View.FindViewById<TextView>(Resource.Id.vakitIkindiTextView);
-                var aksamText = View.FindViewById<TextView>(Resource.Id.vakitAksamTextView);
-                var yatsiText = View.FindViewById<TextView>(Resource.Id.vakitYatsiTextView);
+                var imsakText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_imsakVakti_textView);
+                var gunesText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_gunesVakti_textView);
+                var ogleText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_ogleVakti_textView);
+                var ikindiText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_ikindiVakti_textView);
+                var aksamText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_aksamVakti_textView);
+                var yatsiText = View.FindViewById<TextView>(Resource.Id.vakitTabFragment_yatsiVakti_textView);
 
                 kalanSureText.Text = kalanBilgi.KalanSureUzun;
                 kalanVakitText.Text = string.Format("{0} Vaktine Kalan Süre", kalanBilgi.KalanSureVakitText);

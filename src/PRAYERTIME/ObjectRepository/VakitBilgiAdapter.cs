@@ -35,17 +35,17 @@ namespace PrayerTime.ObjectRepository
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
 			// A recycled row is reused as is, so every field below must be set again on each call.
-			View view = convertView ?? activity.LayoutInflater.Inflate(Resource.Layout.listview_vakitbilgi, parent, false);
+			View view = convertView ?? activity.LayoutInflater.Inflate(Resource.Layout.MonthViewDialogItem, parent, false);
 
 			VakitBilgi item = items[position];
-			var miladiTarihTextView = view.FindViewById<TextView>(Resource.Id.listview_vakitbilgi_miladi);
-			var hicriTarihTextView = view.FindViewById<TextView>(Resource.Id.listview_vakitbilgi_hicri);
-			var imsakTextView = view.FindViewById<TextView>(Resource.Id.listview_vakitbilgi_imsak);
-			var gunesTextView = view.FindViewById<TextView>(Resource.Id.listview_vakitbilgi_gunes);
-			var ogleTextView = view.FindViewById<TextView>(Resource.Id.listview_vakitbilgi_ogle);
-			var ikindiTextView = view.FindViewById<TextView>(Resource.Id.listview_vakitbilgi_ikindi);
-			var aksamTextView = view.FindViewById<TextView>(Resource.Id.listview_vakitbilgi_aksam);
-			var yatsiTextView = view.FindViewById<TextView>(Resource.Id.listview_vakitbilgi_yatsi);
+			var miladiTarihTextView = view.FindViewById<TextView>(Resource.Id.monthViewDialogItem_miladiTarih);
+			var hicriTarihTextView = view.FindViewById<TextView>(Resource.Id.monthViewDialogItem_hicriTarih);
+			var imsakTextView = view.FindViewById<TextView>(Resource.Id.monthViewDialogItem_imsakVakti);
+			var gunesTextView = view.FindViewById<TextView>(Resource.Id.monthViewDialogItem_gunesVakti);
+			var ogleTextView = view.FindViewById<TextView>(Resource.Id.monthViewDialogItem_ogleVakti);
+			var ikindiTextView = view.FindViewById<TextView>(Resource.Id.monthViewDialogItem_ikindiVakti);
+			var aksamTextView = view.FindViewById<TextView>(Resource.Id.monthViewDialogItem_aksamVakti);
+			var yatsiTextView = view.FindViewById<TextView>(Resource.Id.monthViewDialogItem_yatsiVakti);
 
 			miladiTarihTextView.Text = item.MiladiTarihText;
 			hicriTarihTextView.Text = item.HicriTarihText;

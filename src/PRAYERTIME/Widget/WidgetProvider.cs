@@ -87,7 +87,7 @@ namespace PrayerTime.Widget
 
 		private static RemoteViews GetRemoteViews(Context context)
 		{
-			RemoteViews views = new RemoteViews(context.PackageName, Resource.Layout.widgetonerowfourcolumn);
+			RemoteViews views = new RemoteViews(context.PackageName, Resource.Layout.WidgetOneRowFourColumn);
 
 			var ilce = new IlceBilgi();
 			var vakitInfo = new VakitBilgi();
@@ -106,20 +106,20 @@ namespace PrayerTime.Widget
 			// shown instead of a countdown.
 			if (kalanVakit.KalanSureVakitState > 0)
 			{
-				views.SetViewVisibility(Resource.Id.RelativeLayoutVakit, ViewStates.Visible);
-				views.SetViewVisibility(Resource.Id.RelativeLayoutUygulamaAdi, ViewStates.Gone);
+				views.SetViewVisibility(Resource.Id.widgetOneRowFourColumn_FoundLayout, ViewStates.Visible);
+				views.SetViewVisibility(Resource.Id.widgetOneRowFourColumn_NotFoundLayout, ViewStates.Gone);
 				
-				views.SetTextViewText(Resource.Id.TextViewIlceAdi, ilce.IlceAdi);
-				views.SetTextViewText(Resource.Id.TextViewHicriTarih, kalanVakit.HicriTarihText);
-				views.SetTextViewText(Resource.Id.TextViewMiladiTarih, kalanVakit.MiladiTarihText);
+				views.SetTextViewText(Resource.Id.widgetOneRowFourColumn_aktifIlce_textView, ilce.IlceAdi);
+				views.SetTextViewText(Resource.Id.widgetOneRowFourColumn_vakitHicri_textView, kalanVakit.HicriTarihText);
+				views.SetTextViewText(Resource.Id.widgetOneRowFourColumn_vakitMiladi_textView, kalanVakit.MiladiTarihText);
 				
-				views.SetTextViewText(Resource.Id.TextViewKalanSureKisa, kalanVakit.KalanSureKisa);
-				views.SetTextViewText(Resource.Id.TextViewVakitAdi, string.Format("{0} Vaktine Kalan", kalanVakit.KalanSureVakitText));
+				views.SetTextViewText(Resource.Id.widgetOneRowFourColumn_vakitKalanSure_textView, kalanVakit.KalanSureKisa);
+				views.SetTextViewText(Resource.Id.widgetOneRowFourColumn_vakitCikmaText_textView, string.Format("{0} Vaktine Kalan", kalanVakit.KalanSureVakitText));
 			}
 			else
 			{
-				views.SetViewVisibility(Resource.Id.RelativeLayoutVakit, ViewStates.Gone);
-				views.SetViewVisibility(Resource.Id.RelativeLayoutUygulamaAdi, ViewStates.Visible);
+				views.SetViewVisibility(Resource.Id.widgetOneRowFourColumn_FoundLayout, ViewStates.Gone);
+				views.SetViewVisibility(Resource.Id.widgetOneRowFourColumn_NotFoundLayout, ViewStates.Visible);
 			}
 
 			return views;

@@ -140,7 +140,7 @@ namespace SharedResources.HelperTools
             Dialog alertDialog = new Dialog(activity);
             alertDialog.SetCancelable(true);
             alertDialog.SetCanceledOnTouchOutside(false);
-            alertDialog.SetContentView(Resource.Layout.ConfigIlceView);
+            alertDialog.SetContentView(Resource.Layout.IlceEkleDialog);
             alertDialog.SetTitle("Lokasyon Ekle");
             alertDialog.Show();
 
@@ -154,7 +154,7 @@ namespace SharedResources.HelperTools
         public static Dialog MakeIlceSecimDialog(Activity activity, EventHandler<DialogClickEventArgs> acceptButtonEvent, EventHandler<DialogClickEventArgs> negativeButtonEvent)
         {
             AlertDialog.Builder builder = MakeAlertDialog(activity, "Lokasyon Seçimi", string.Empty, AlertDialogType.SelectCancel, acceptButtonEvent, negativeButtonEvent);
-            builder.SetView(activity.LayoutInflater.Inflate(Resource.Layout.SelectIlceView, null));
+            builder.SetView(activity.LayoutInflater.Inflate(Resource.Layout.IlceSecimDialog, null));
             AlertDialog dialog = builder.SetCancelable(true).Show();
             dialog.SetCanceledOnTouchOutside(false);
             return dialog;
@@ -169,7 +169,7 @@ namespace SharedResources.HelperTools
             Dialog alertDialog = new Dialog(activity);
             alertDialog.SetCancelable(true);
             alertDialog.SetCanceledOnTouchOutside(false);
-            alertDialog.SetContentView(Resource.Layout.MainAylikVakitlerDialog);
+            alertDialog.SetContentView(Resource.Layout.MonthViewDialog);
             alertDialog.SetTitle("Aylık Namaz Vakitleri");
 
             return alertDialog;
