@@ -921,6 +921,7 @@ namespace PRAYERTIME
 
         void UpdateDayOfWeekSliderFunc(string Date, string Day)
         {
+            if (Day != null) { _DayOfTheWeek.Value = Day; }
         }
 
         public void UpdateUI()

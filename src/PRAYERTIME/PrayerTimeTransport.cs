@@ -119,7 +119,7 @@ namespace PRAYERTIME
         /// async void, the catch keeps exceptions from escaping and records them on the device
         /// dispatch instead.
         /// </summary>
-        public override async void SendMethod(string message, params object[] parameters)
+        public override async void SendMethod(string message = null, params object[] parameters)
         {
             try
             {
