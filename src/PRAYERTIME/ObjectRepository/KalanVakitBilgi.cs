@@ -1,6 +1,6 @@
 using System;
 
-namespace PrayerTime.ObjectRepository
+namespace SharedResources.ObjectRepository
 {
 	public class KalanVakitBilgi
 	{

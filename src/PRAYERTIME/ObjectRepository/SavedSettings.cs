@@ -1,4 +1,4 @@
-namespace PrayerTime.ObjectRepository
+namespace SharedResources.ObjectRepository
 {
 	public class SavedSettings
 	{

@@ -8,7 +8,6 @@ using Java.Util;
 using Java.Util.Concurrent.Atomic;
 using PrayerTime.ObjectRepository;
 using GlobalExtensions = SharedResources.GlobalExtensions;
-using Constants = PrayerTime.HelperTools.Constants;
 
 namespace PrayerTime.HelperTools.Shared
 {
