@@ -194,6 +194,8 @@ namespace Android
 
         #region User input
 
+        Dialog TopDialog => Dialogs.LastOrDefault() ?? throw new InvalidOperationException("No dialog on screen");
+
         View FindView(string idName)
         {
             var id = ResourceId("Id", idName);
@@ -206,10 +208,10 @@ namespace Android
         public void Item(string idName, int position) => Act(() => ((ListView)FindView(idName)).PerformItemClick(position));
         public void Tab(int index) => Act(() => Activity.ActionBar.SelectTab(Activity.ActionBar.GetTabAt(index)));
         public void Menu(string idName) => Act(() => Activity.PerformMenuItem(ResourceId("Id", idName)));
-        public void Ok() => Act(() => ((AlertDialog)Dialogs.Last()).PerformButton(true));
+        public void Ok() => Act(() => ((AlertDialog)TopDialog).PerformButton(true));
         public void Cancel() => Act(() =>
         {
-            var top = Dialogs.Last();
+            var top = TopDialog;
             if (top is AlertDialog alert && alert.HasNegativeButton) alert.PerformButton(false);
             else top.Cancel();
         });
