@@ -22,10 +22,7 @@ namespace Crestron.RAD.Common.Attributes.Programming
     {
         public ProgrammableEventAttribute(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
     }
 }
 
@@ -73,15 +70,9 @@ namespace Crestron.RAD.Common.Interfaces.ExtensionDevice
         public PropertyDefinition(string name, string label, DevicePropertyType type, ClassDefinition classDefinition = null)
         {
             Name = name;
-            Label = label;
-            Type = type;
-            ClassDefinition = classDefinition;
         }
 
-        public string Name { get; }
-        public string Label { get; }
-        public DevicePropertyType Type { get; }
-        public ClassDefinition ClassDefinition { get; }
+        internal string Name { get; }
     }
 
     public class ClassDefinition
@@ -90,10 +81,7 @@ namespace Crestron.RAD.Common.Interfaces.ExtensionDevice
 
         public ClassDefinition(string name)
         {
-            Name = name;
         }
-
-        public string Name { get; }
 
         public void AddProperty(PropertyDefinition property)
         {
@@ -103,12 +91,6 @@ namespace Crestron.RAD.Common.Interfaces.ExtensionDevice
 
     public class PropertyValue<T> : IPublishable
     {
-        internal PropertyValue(PropertyDefinition definition)
-        {
-            Definition = definition;
-        }
-
-        public PropertyDefinition Definition { get; }
         public T Value { get; set; }
         string IPublishable.Text => Value?.ToString() ?? string.Empty;
     }
@@ -129,7 +111,7 @@ namespace Crestron.RAD.Common.Interfaces.ExtensionDevice
             lock (_values)
             {
                 if (!_values.TryGetValue(name, out var value))
-                    _values[name] = value = new PropertyValue<T>(_class.Properties.First(p => p.Name == name));
+                    _values[name] = value = (_class.Properties.Any(p => p.Name == name) ? new PropertyValue<T>() : throw new KeyNotFoundException(name));
                 return (PropertyValue<T>)value;
             }
         }
@@ -147,13 +129,6 @@ namespace Crestron.RAD.Common.Interfaces.ExtensionDevice
     public class ObjectList : IPublishable
     {
         readonly List<ObjectValue> _objects = new List<ObjectValue>();
-
-        internal ObjectList(PropertyDefinition definition)
-        {
-            Definition = definition;
-        }
-
-        public PropertyDefinition Definition { get; }
 
         public void AddObject(ObjectValue value)
         {

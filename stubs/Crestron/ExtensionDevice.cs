@@ -69,7 +69,7 @@ namespace Crestron.RAD.DeviceTypes.ExtensionDevice
 
         protected PropertyValue<T> CreateProperty<T>(PropertyDefinition definition)
         {
-            var property = new PropertyValue<T>(definition);
+            var property = new PropertyValue<T>();
             Register(definition.Name, property);
             return property;
         }
@@ -81,7 +81,7 @@ namespace Crestron.RAD.DeviceTypes.ExtensionDevice
 
         protected ObjectList CreateList(PropertyDefinition definition)
         {
-            var list = new ObjectList(definition);
+            var list = new ObjectList();
             Register(definition.Name, list);
             return list;
         }

@@ -88,9 +88,9 @@ namespace PririVio.Licensing
             _diagnostic = diagnostic;
         }
 
-        public string PackageId { get; }
-        public string DriverVersion { get; }
-        public int LicensingPort { get; }
+        internal string PackageId { get; }
+        internal string DriverVersion { get; }
+        internal int LicensingPort { get; }
 
         internal void Report(string message)
         {
@@ -114,7 +114,7 @@ namespace PririVio.Licensing
             _applyPermission = applyPermission;
         }
 
-        public string InstanceId { get; }
+        string InstanceId { get; }
 
         /// <summary>No licence is held, so the package may never run.</summary>
         public bool CanRun => false;
