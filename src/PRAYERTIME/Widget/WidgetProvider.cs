@@ -31,9 +31,13 @@ namespace PrayerTime.Widget
 
 		public static void Start(Context context)
 		{
-			// Repeated update broadcasts reuse the running timer rather than stacking new ones.
+			// Repeated update broadcasts reuse the timer rather than stacking new ones; a timer
+			// that stopped for want of widgets is re-armed.
 			if (timer != null)
+			{
+				timer.Enabled = true;
 				return;
+			}
 
 			timer = new System.Timers.Timer();
 			// The first tick fires after 100 ms so the widget fills at once; each tick then
