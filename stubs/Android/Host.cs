@@ -119,7 +119,7 @@ namespace Android
         {
             var quiet = 0;
             var deadline = DateTime.Now.AddSeconds(60);
-            while (quiet < 200 && DateTime.Now < deadline)
+            while (quiet < 100 && DateTime.Now < deadline)
             {
                 Thread.Sleep(10);
                 quiet = Volatile.Read(ref busy) == 0 ? quiet + 10 : 0;
