@@ -45,7 +45,7 @@ namespace Android.App
         public LayoutInflater LayoutInflater { get; }
         public MenuInflater MenuInflater { get; }
         public IWindowManager WindowManager { get; } = new WindowManager();
-        public bool IsFinishing { get; private set; }
+        internal bool IsFinishing { get; private set; }
 
         public Activity()
         {
@@ -90,7 +90,7 @@ namespace Android.App
         }
     }
 
-    public enum ActionBarNavigationMode { Standard, List, Tabs }
+    public enum ActionBarNavigationMode { Tabs = 2 }
 
     public class ActionBar
     {
@@ -101,7 +101,7 @@ namespace Android.App
 
         public ActionBarNavigationMode NavigationMode { get; set; }
         public int TabCount => tabs.Count;
-        public Tab SelectedTab { get; private set; }
+        internal Tab SelectedTab { get; private set; }
         public Tab NewTab() => new Tab();
         public Tab GetTabAt(int index) => tabs[index];
 
@@ -126,7 +126,7 @@ namespace Android.App
 
         public class Tab
         {
-            public string Text { get; private set; }
+            internal string Text { get; private set; }
             public object Tag { get; private set; }
             public event EventHandler<TabEventArgs> TabSelected;
             public event EventHandler<TabEventArgs> TabUnselected;
@@ -146,7 +146,7 @@ namespace Android.App
     {
         public Activity Activity { get; internal set; }
         public View View { get; internal set; }
-        public string Tag { get; internal set; }
+        internal string Tag { get; set; }
         internal bool IsHidden;
         public bool IsVisible => Activity != null && !Activity.IsFinishing && !IsHidden && View != null && View.Visibility == ViewStates.Visible;
 
@@ -211,7 +211,7 @@ namespace Android.App
             Window = new Window(new FrameLayout(context));
         }
 
-        public string Title { get; private set; }
+        internal string Title { get; private set; }
         internal View ContentView { get; set; }
         internal bool IsCancelable { get; private set; } = true;
         public Window Window { get; }
@@ -259,7 +259,7 @@ namespace Android.App
         internal void PerformButton(bool positive)
         {
             var button = positive ? Positive : Negative;
-            button.Handler?.Invoke(this, new DialogClickEventArgs(positive ? -1 : -2));
+            button.Handler?.Invoke(this, new DialogClickEventArgs());
             Dismiss();
         }
 
@@ -298,7 +298,7 @@ namespace Android.App
         }
     }
 
-    public enum AlarmType { Rtc, RtcWakeup, ElapsedRealtime, ElapsedRealtimeWakeup }
+    public enum AlarmType { RtcWakeup = 0 }
 
     public class PendingIntent : Java.Lang.Object { }
 

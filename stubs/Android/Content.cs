@@ -105,16 +105,12 @@ namespace Android.Content
         }
     }
 
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
-    }
+    public class DialogClickEventArgs : EventArgs { }
 
     public class Intent : Java.Lang.Object
     {
         public Intent(Context context, Type type) { }
-        public string Action { get; private set; }
+        internal string Action { get; private set; }
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent PutExtra(string name, int[] value) => this;
         public Intent AddFlags(ActivityFlags flags) => this;
@@ -124,7 +120,7 @@ namespace Android.Content
     {
         public ComponentName(Context context, string className) { ClassName = className; }
         public ComponentName(Context context, Java.Lang.Class cls) : this(context, cls.Name) { }
-        public string ClassName { get; }
+        internal string ClassName { get; }
     }
 
     public class ContentValues : Java.Lang.Object
@@ -146,15 +142,13 @@ namespace Android.Content
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class IntentFilterAttribute : Attribute
     {
-        public IntentFilterAttribute(string[] actions) { Actions = actions; }
-        public string[] Actions { get; }
+        public IntentFilterAttribute(string[] actions) { }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class MetaDataAttribute : Attribute
     {
-        public MetaDataAttribute(string name) { Name = name; }
-        public string Name { get; }
+        public MetaDataAttribute(string name) { }
         public string Resource { get; set; }
     }
 }
@@ -164,14 +158,14 @@ namespace Android.Content.PM
     [Flags]
     public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
 
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum ScreenOrientation { Portrait = 1 }
 
     [Flags]
     public enum PackageInfoFlags { MetaData = 0x80 }
 
     public class PackageInfo : Java.Lang.Object
     {
-        public int VersionCode { get; internal set; }
+        public int VersionCode { get; }
     }
 
     public class PackageManager : Java.Lang.Object

@@ -70,7 +70,7 @@ namespace Android.Database
 namespace Android.Database.Sqlite
 {
     [Flags]
-    public enum DatabaseOpenFlags { OpenReadwrite = 0, OpenReadonly = 1, CreateIfNecessary = 0x10000000 }
+    public enum DatabaseOpenFlags { OpenReadwrite = 0 }
 
     public class SQLiteDatabase : Java.Lang.Object
     {
@@ -78,11 +78,10 @@ namespace Android.Database.Sqlite
 
         SQLiteDatabase(SqliteConnection connection) { this.connection = connection; }
 
-        /// <summary>Opens an existing file; as on Android, a missing file fails unless CreateIfNecessary is given.</summary>
+        /// <summary>Opens an existing file for reading and writing; as on Android, a missing file fails.</summary>
         public static SQLiteDatabase OpenDatabase(string path, Android.Database.ICursorFactory factory, DatabaseOpenFlags flags)
         {
-            var mode = flags.HasFlag(DatabaseOpenFlags.CreateIfNecessary) ? SqliteOpenMode.ReadWriteCreate : flags.HasFlag(DatabaseOpenFlags.OpenReadonly) ? SqliteOpenMode.ReadOnly : SqliteOpenMode.ReadWrite;
-            var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Mode = mode, Pooling = false }.ToString());
+            var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path, Mode = SqliteOpenMode.ReadWrite, Pooling = false }.ToString());
             connection.Open();
             return new SQLiteDatabase(connection);
         }

@@ -86,7 +86,8 @@ namespace Android
         public void Post(Action action)
         {
             Interlocked.Increment(ref busy);
-            if (!queue.TryAdd(action)) Interlocked.Decrement(ref busy);
+            try { queue.Add(action); }
+            catch (InvalidOperationException) { Interlocked.Decrement(ref busy); }
         }
 
         /// <summary>Runs the action on the UI thread and waits for it.</summary>
@@ -119,7 +120,7 @@ namespace Android
         {
             var quiet = 0;
             var deadline = DateTime.Now.AddSeconds(60);
-            while (quiet < 100 && DateTime.Now < deadline)
+            while (quiet < 300 && DateTime.Now < deadline)
             {
                 Thread.Sleep(10);
                 quiet = Volatile.Read(ref busy) == 0 ? quiet + 10 : 0;

@@ -59,7 +59,7 @@ namespace Android.Net
 
 namespace Android.Runtime
 {
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute { }
@@ -115,9 +115,9 @@ namespace Android.OS
 
 namespace Android.Hardware
 {
-    public enum SensorType { Accelerometer = 1, MagneticField = 2 }
-    public enum SensorDelay { Fastest = 0, Game = 1, Ui = 2, Normal = 3 }
-    public enum SensorStatus { Unreliable = 0, AccuracyLow = 1, AccuracyMedium = 2, AccuracyHigh = 3 }
+    public enum SensorType { MagneticField = 2 }
+    public enum SensorDelay { Fastest = 0 }
+    public enum SensorStatus { Unreliable = 0 }
 
     public class Sensor : Java.Lang.Object { }
 
@@ -187,14 +187,14 @@ namespace Android.Appwidget
 
 namespace Android.Util
 {
-    public enum ComplexUnitType { Px = 0, Dip = 1 }
+    public enum ComplexUnitType { Dip = 1 }
 
     public interface IAttributeSet { }
 
     public class DisplayMetrics : Java.Lang.Object
     {
-        public int WidthPixels { get; set; } = 1080;
-        public int HeightPixels { get; set; } = 1920;
+        public int WidthPixels { get; } = 1080;
+        public int HeightPixels { get; } = 1920;
     }
 
     public static class TypedValue

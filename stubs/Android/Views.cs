@@ -12,7 +12,7 @@ using Android.Widget;
 
 namespace Android.Views
 {
-    public enum ViewStates { Visible = 0, Invisible = 4, Gone = 8 }
+    public enum ViewStates { Visible = 0, Gone = 8 }
 
     public class View : Java.Lang.Object
     {
@@ -120,7 +120,6 @@ namespace Android.Views
     public interface IMenuItem
     {
         int ItemId { get; }
-        string Title { get; }
     }
 
     public interface IMenu
@@ -137,21 +136,20 @@ namespace Android.Views
     sealed class MenuItem : IMenuItem
     {
         public int ItemId { get; set; }
-        public string Title { get; set; }
     }
 
     public class MenuInflater : Java.Lang.Object
     {
         static readonly XNamespace android = "http://schemas.android.com/apk/res/android";
 
-        /// <summary>Adds the items of Resources/menu/NAME.xml to the menu.</summary>
+        /// <summary>Adds the items of Resources/menu/NAME.xml to the menu, by id.</summary>
         public void Inflate(int menuRes, IMenu menu)
         {
             var host = AndroidHost.Current;
             foreach (var item in XDocument.Load(host.ResourceFile("menu", "Menu", menuRes)).Root.Elements("item"))
             {
                 var id = (string)item.Attribute(android + "id");
-                ((Menu)menu).Items.Add(new MenuItem { ItemId = host.ResourceId("Id", id.Substring(id.IndexOf('/') + 1)), Title = (string)item.Attribute(android + "title") });
+                ((Menu)menu).Items.Add(new MenuItem { ItemId = host.ResourceId("Id", id.Substring(id.IndexOf('/') + 1)) });
             }
         }
     }

@@ -58,7 +58,7 @@ namespace Android.Widget
         internal bool ChoiceSingle;
         public BaseAdapter Adapter { get; set; }
         public int CheckedItemPosition { get; private set; } = -1;
-        public int SelectedItemPosition { get; private set; }
+        internal int SelectedItemPosition { get; private set; }
         public event EventHandler<ItemClickEventArgs> ItemClick;
 
         public void SetItemChecked(int position, bool value)
