@@ -25,7 +25,7 @@ static class Program
         Console.WriteLine("ready: cmd NAME [PARAM] | license | show | disconnect | quit");
 
         string line;
-        while ((line = Console.ReadLine()) != null)
+        while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
             string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) continue;
@@ -54,10 +54,6 @@ static class Program
                         // Disconnect throws unless the device's timer, protocol and transport all stopped.
                         Console.WriteLine("disconnected: timer, protocol and transport stopped; connected: " + device.Connected);
                         break;
-                    case "quit":
-                        device.Dispose();
-                        Console.WriteLine("disposed");
-                        return 0;
                     default:
                         Console.WriteLine("unknown command: " + words[0]);
                         break;

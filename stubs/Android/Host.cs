@@ -142,8 +142,10 @@ namespace Android
 
         #region Resources
 
+        /// <summary>The id of a resource by its name, given plain or as a reference such as "@+id/NAME".</summary>
         internal int ResourceId(string kind, string name)
         {
+            name = name.Substring(name.IndexOf('/') + 1);
             var field = resourceType.GetNestedType(kind)?.GetFields().FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
             if (field == null) throw new ArgumentException("No resource " + kind + "." + name);
             return (int)field.GetValue(null);

@@ -107,7 +107,7 @@ namespace Android.Views
                 default: view = new ViewGroup(context); break;
             }
             var id = (string)element.Attribute(android + "id");
-            if (id != null) view.Id = AndroidHost.Current.ResourceId("Id", id.Substring(id.IndexOf('/') + 1));
+            if (id != null) view.Id = AndroidHost.Current.ResourceId("Id", id);
             if ((string)element.Attribute(android + "visibility") == "gone") view.Visibility = ViewStates.Gone;
             var text = (string)element.Attribute(android + "text");
             if (view is TextView textView && text != null)
@@ -148,8 +148,7 @@ namespace Android.Views
             var host = AndroidHost.Current;
             foreach (var item in XDocument.Load(host.ResourceFile("menu", "Menu", menuRes)).Root.Elements("item"))
             {
-                var id = (string)item.Attribute(android + "id");
-                ((Menu)menu).Items.Add(new MenuItem { ItemId = host.ResourceId("Id", id.Substring(id.IndexOf('/') + 1)) });
+                ((Menu)menu).Items.Add(new MenuItem { ItemId = host.ResourceId("Id", (string)item.Attribute(android + "id")) });
             }
         }
     }
