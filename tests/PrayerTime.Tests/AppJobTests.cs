@@ -34,14 +34,21 @@ namespace PrayerTime.Tests
             app.Do(h => h.Cancel());
             app = app.Restart();
             Assert.DoesNotContain("dialog:", app.Screen);
-            app.Dispose();
-            using (var db = new SqliteConnection("Data Source=" + Path.Combine(app.Dir, "files", "data.db") + ";Pooling=False"))
+            var dbFile = Path.Combine(app.Dir, "files", "data.db");
+            using (var db = new SqliteConnection("Data Source=" + dbFile + ";Pooling=False"))
             {
                 db.Open();
                 var command = db.CreateCommand();
                 command.CommandText = "SELECT (SELECT COUNT(*) FROM pragma_table_info('Ilce') WHERE name = 'IsAuto') || ',' || (SELECT group_concat(Code) FROM Version)";
                 Assert.Equal("1,1", command.ExecuteScalar());
             }
+
+            // A database that can't be opened is reported, not queried.
+            File.Delete(dbFile);
+            Directory.CreateDirectory(dbFile);
+            Assert.False(app.Host.Invoke(() => DatabaseHelper.Initialize()));
+            Assert.Contains("> toast: Database güncellenemedi!", app.Look());
+            app.Dispose();
         }
 
         [Fact]

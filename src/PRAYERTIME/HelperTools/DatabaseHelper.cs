@@ -28,8 +28,8 @@ namespace PrayerTime.HelperTools
 				ScreenHelper.ToastShow("Database oluşturulamadı!", ToastLength.Long);
 			}
 
-			// Runs the schema update even if opening failed; the result then stays false.
-			ret &= UpdateDatabaseFile();
+			// Runs the schema update only when the database opened; otherwise the result stays false.
+			ret = ret && UpdateDatabaseFile();
 			
 			if (!ret)
 			{
@@ -93,8 +93,13 @@ namespace PrayerTime.HelperTools
 			catch (Exception ex)
 			{
 				// Copy errors are swallowed; success is judged only by whether the database opens
-				// below.
+				// below. A partly written copy is removed so the next run copies it again.
 				var msg = ex.Message;
+				if (databaseStream != null)
+				{
+					databaseStream.Dispose();
+					File.Delete(DatabaseFile);
+				}
 			}
 			finally
 			{
