@@ -432,8 +432,7 @@ namespace PrayerTime
             // Ayarları güncelle
             SettingsHelper.SetSettingValue("IlceKodu", ilceKodu);
             isAutoIlceMode = (ilceKodu == -2);
-            // Non-positive codes such as -2 are looked up as 0.
-            IlceBilgi = DatabaseHelper.GetIlceBilgi(ilceKodu > 0 ? ilceKodu : 0);
+            IlceBilgi = DatabaseHelper.GetIlceBilgi(ilceKodu);
             // Sayfayı güncelle
             var vakitFragment = FindTabFragment<VakitTabFragment>(vakitTabFragmentTag);
             var kibleFragment = FindTabFragment<KibleTabFragment>(kibleTabFragmentTag);

@@ -16,9 +16,8 @@ namespace PrayerTime.HelperTools
 		public bool AsBoolean()
 		{
 			if (value == null) return false;
-			// Unboxes as long, so it only works for values boxed as long; an int boxed by the int
-			// conversion makes this cast throw.
-			return (long)value == 1;
+			// Converted rather than unboxed, so a value boxed as bool, int or long reads alike.
+			return Convert.ToInt64(value) == 1;
 		}
 
 		public int AsInt()

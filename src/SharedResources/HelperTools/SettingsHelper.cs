@@ -32,7 +32,10 @@ namespace SharedResources.HelperTools
             ISharedPreferences pref = PreferenceManager.GetDefaultSharedPreferences(DefaultContext);
             // Writes to the default preferences file, which is separate from the "default" group
             // used by SetSettingValue.
-            pref.Edit().PutString(settingKey, value).Commit();
+            ISharedPreferencesEditor editor = pref.Edit();
+            editor.PutString(settingKey, value).Commit();
+            editor.Dispose();
+            pref.Dispose();
         }
 
         public static void SetResourcePathType(string resourcePathType)
@@ -133,6 +136,7 @@ namespace SharedResources.HelperTools
                 dictionary[pair.Key] = pair.Value.ToString();
             }
 
+            privatePrefereces.Dispose();
             privatePrefereces = null;
 
             return dictionary;
