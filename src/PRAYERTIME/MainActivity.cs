@@ -95,8 +95,8 @@ namespace PrayerTime
             if (ilceKodu == 0 && ilceListesi.Length > 0) ilceKodu = ilceListesi.First().IlceKodu;
 
             IlceBilgi = DatabaseHelper.GetIlceBilgi(ilceKodu);
-            // -2 marks the automatic-location entry; any other code is a saved district.
-            isAutoIlceMode = (ilceKodu == -2); // otomatik lokasyon seçiliyse
+            // OtomatikIlceKodu marks the automatic-location entry; any other code is a saved district.
+            isAutoIlceMode = (ilceKodu == IlceBilgi.OtomatikIlceKodu); // otomatik lokasyon seçiliyse
         }
 
 		public override void OnBackPressed()
@@ -330,8 +330,8 @@ namespace PrayerTime
             listView2.Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItemSingleChoice, ilceListesi.Select(item2 => item2.IlceAdi).ToList());
             
             var ilceArray = ilceListesi.Select(item2 => item2.IlceKodu).ToList();
-            // ilceKodu can be -2 or a code that is no longer stored. The following lines fall back
-            // to row 0 when IndexOf returns -1.
+            // ilceKodu can be OtomatikIlceKodu or a code that is no longer stored. The following
+            // lines fall back to row 0 when IndexOf returns -1.
             var itemIndex = ilceArray.IndexOf(ilceKodu);
             // -1 geliyorsa Listelerde kayıtlı verilerde ilçe yok demektir. Bu durumda 0 indexe seçiyoruz.
             listView2.SetItemChecked(itemIndex >= 0 ? itemIndex : 0, true);
@@ -369,7 +369,7 @@ namespace PrayerTime
 				{
                     var item = items[listView2.CheckedItemPosition];
                     // otomatik lokasyon değilse
-                    if (item.IlceKodu != -2)
+                    if (item.IlceKodu != IlceBilgi.OtomatikIlceKodu)
 					{
 						DatabaseHelper.DeleteIlceBilgi(item.IlceKodu);
 
@@ -431,7 +431,7 @@ namespace PrayerTime
         {
             // Ayarları güncelle
             SettingsHelper.SetSettingValue("IlceKodu", ilceKodu);
-            isAutoIlceMode = (ilceKodu == -2);
+            isAutoIlceMode = (ilceKodu == IlceBilgi.OtomatikIlceKodu);
             IlceBilgi = DatabaseHelper.GetIlceBilgi(ilceKodu);
             // Sayfayı güncelle
             var vakitFragment = FindTabFragment<VakitTabFragment>(vakitTabFragmentTag);

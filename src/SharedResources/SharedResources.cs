@@ -611,7 +611,7 @@ namespace SharedResources
             public static TextValueItem[] GetUlkeArray()
             {
                 List<TextValueItem> list = new List<TextValueItem>();
-                String url = "http://cdn.prayer-data.example/vakit/connect.aspx?q=ulke";
+                String url = baseURL + "?q=ulke";
                 String content = DownloadString(url);
                 if (!String.IsNullOrEmpty(content))
                 {
@@ -632,7 +632,7 @@ namespace SharedResources
             public static TextValueItem[] GetSehirArray(Int32 ulkeKodu)
             {
                 List<TextValueItem> list = new List<TextValueItem>();
-                String url = "http://cdn.prayer-data.example/vakit/connect.aspx?q=sehir&v=" + ulkeKodu.ToString();
+                String url = baseURL + "?q=sehir&v=" + ulkeKodu.ToString();
                 String content = DownloadString(url);
                 if (!String.IsNullOrEmpty(content))
                 {
@@ -651,7 +651,7 @@ namespace SharedResources
             public static TextValueItem[] GetIlceArray(Int32 sehirKodu)
             {
                 List<TextValueItem> list = new List<TextValueItem>();
-                String url = "http://cdn.prayer-data.example/vakit/connect.aspx?q=ilce&v=" + sehirKodu.ToString();
+                String url = baseURL + "?q=ilce&v=" + sehirKodu.ToString();
                 String content = DownloadString(url);
                 if (!String.IsNullOrEmpty(content))
                 {
@@ -674,7 +674,7 @@ namespace SharedResources
             public static IlceBilgi GetIlceBilgi(Int32 ilceKodu)
             {
                 IlceBilgi info = new IlceBilgi();
-                String url = "http://cdn.prayer-data.example/vakit/connect.aspx?q=detay&v=" + ilceKodu.ToString();
+                String url = baseURL + "?q=detay&v=" + ilceKodu.ToString();
                 String content = DownloadString(url);
                 if (!String.IsNullOrEmpty(content))
                 {
@@ -694,7 +694,7 @@ namespace SharedResources
             public static VakitBilgi[] GetVakitBilgi(Int32 ilceKodu)
             {
                 List<VakitBilgi> list = new List<VakitBilgi>();
-                String url = "http://cdn.prayer-data.example/vakit/connect.aspx?q=vakit&v=" + ilceKodu.ToString();
+                String url = baseURL + "?q=vakit&v=" + ilceKodu.ToString();
                 String content = DownloadString(url);
                 if (!String.IsNullOrEmpty(content))
                 {
