@@ -61,22 +61,22 @@ namespace PrayerTime
 
             ActionBar.Tab tab = this.ActionBar.NewTab();
             tab.SetText("VAKİT");
-            tab.TabSelected += new EventHandler<ActionBar.TabEventArgs>(actionBar_TabSelected);
-            tab.TabUnselected += new EventHandler<ActionBar.TabEventArgs>(actionBar_TabUnSelected);
+            tab.TabSelected += actionBar_TabSelected;
+            tab.TabUnselected += actionBar_TabUnSelected;
             tab.SetTag(vakitTabFragmentTag);
             ActionBar.AddTab(tab);
 
             ActionBar.Tab kibleTab = this.ActionBar.NewTab();
             kibleTab.SetText("KIBLE");
-            kibleTab.TabSelected += new EventHandler<ActionBar.TabEventArgs>(actionBar_TabSelected);
-            kibleTab.TabUnselected += new EventHandler<ActionBar.TabEventArgs>(actionBar_TabUnSelected);
+            kibleTab.TabSelected += actionBar_TabSelected;
+            kibleTab.TabUnselected += actionBar_TabUnSelected;
             kibleTab.SetTag(kibleTabFragmentTag);
             ActionBar.AddTab(kibleTab);
 
             ActionBar.Tab tesbihTab = this.ActionBar.NewTab();
             tesbihTab.SetText("TESBİH");
-            tesbihTab.TabSelected += new EventHandler<ActionBar.TabEventArgs>(actionBar_TabSelected);
-            tesbihTab.TabUnselected += new EventHandler<ActionBar.TabEventArgs>(actionBar_TabUnSelected);
+            tesbihTab.TabSelected += actionBar_TabSelected;
+            tesbihTab.TabUnselected += actionBar_TabUnSelected;
             tesbihTab.SetTag(tesbihTabFragmentTag);
             ActionBar.AddTab(tesbihTab);
 
@@ -236,7 +236,7 @@ namespace PrayerTime
             }
 
 			var frmx = FragmentManager.FindFragmentByTag<T>(fragmentTagFind);
-            return (T)Convert.ChangeType(frmx, typeof(T));
+            return frmx;
         }
 
         /// <summary>

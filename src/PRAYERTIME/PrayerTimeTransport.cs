@@ -350,17 +350,17 @@ namespace PRAYERTIME
 
             // These use the same truncation as validation, so the builder receives strings already
             // confirmed to be HH:mm.
-            var FajrSubString = ExtractTime(timings.Fajr?.ToString());
-            var SunriseSubString = ExtractTime(timings.Sunrise?.ToString());
-            var DhuhrSubString = ExtractTime(timings.Dhuhr?.ToString());
-            var AsrSubString = ExtractTime(timings.Asr?.ToString());
-            var SunsetSubString = ExtractTime(timings.Sunset?.ToString());
-            var MaghribSubString = ExtractTime(timings.Maghrib?.ToString());
-            var IshaSubString = ExtractTime(timings.Isha?.ToString());
-            var ImsakSubString = ExtractTime(timings.Imsak?.ToString());
-            var MidnightSubString = ExtractTime(timings.Midnight?.ToString());
-            var FirstThirdSubString = ExtractTime(timings.FirstThird?.ToString());
-            var LastThirdSubString = ExtractTime(timings.LastThird?.ToString());
+            var FajrSubString = ExtractTime(timings.Fajr);
+            var SunriseSubString = ExtractTime(timings.Sunrise);
+            var DhuhrSubString = ExtractTime(timings.Dhuhr);
+            var AsrSubString = ExtractTime(timings.Asr);
+            var SunsetSubString = ExtractTime(timings.Sunset);
+            var MaghribSubString = ExtractTime(timings.Maghrib);
+            var IshaSubString = ExtractTime(timings.Isha);
+            var ImsakSubString = ExtractTime(timings.Imsak);
+            var MidnightSubString = ExtractTime(timings.Midnight);
+            var FirstThirdSubString = ExtractTime(timings.FirstThird);
+            var LastThirdSubString = ExtractTime(timings.LastThird);
 
 
             Device.BuildTimingArray(FajrSubString, SunriseSubString, DhuhrSubString, AsrSubString, SunsetSubString, MaghribSubString, IshaSubString, ImsakSubString, MidnightSubString, FirstThirdSubString, LastThirdSubString);
@@ -434,11 +434,11 @@ namespace PRAYERTIME
             // as 0, including Fajr.
             if (meta.Method?.Params?.Isha == null || (meta.Method?.Params?.Isha).ToString() == "")
             {
-                Device.BuildCalcInfoArray(meta.Method?.Name?.ToString(), $"Fajr angle {0}°, Isha angle {0}°", meta.LatitudeAdjustmentMethod?.ToString(), meta.MidnightMode?.ToString(), meta.School?.ToString());
+                Device.BuildCalcInfoArray(meta.Method?.Name, $"Fajr angle {0}°, Isha angle {0}°", meta.LatitudeAdjustmentMethod, meta.MidnightMode, meta.School);
             }
             else
             {
-                Device.BuildCalcInfoArray(meta.Method?.Name?.ToString(), $"Fajr angle {meta.Method?.Params?.Fajr}°, Isha angle {(meta.Method?.Params?.Isha).ToString()}°", meta.LatitudeAdjustmentMethod?.ToString(), meta.MidnightMode?.ToString(), meta.School?.ToString());
+                Device.BuildCalcInfoArray(meta.Method?.Name, $"Fajr angle {meta.Method?.Params?.Fajr}°, Isha angle {(meta.Method?.Params?.Isha).ToString()}°", meta.LatitudeAdjustmentMethod, meta.MidnightMode, meta.School);
             }
         }
 

@@ -317,9 +317,9 @@ namespace SharedResources.HelperTools
         public static AlertDialog.Builder MakeAlertDialog(Context context, string title, string message)
         {
             // An empty positive handler keeps the OK button, which only dismisses the dialog.
-            return MakeAlertDialog(context, title, message, AlertDialogType.OK, (EventHandler<DialogClickEventArgs>)((sender, e) =>
+            return MakeAlertDialog(context, title, message, AlertDialogType.OK, (sender, e) =>
             {
-            }), null);
+            }, null);
         }
 
         public static AlertDialog.Builder MakeAlertDialog(Context context, string title, string message, AlertDialogType alertDialogType, EventHandler<DialogClickEventArgs> positiveButtonEvent)
@@ -513,12 +513,12 @@ namespace SharedResources.HelperTools
         public static void SetImageButton(ImageButton item, int iconResId)
         {
             //dispose current drawable
-            if (((ImageView)item).Drawable != null)
+            if (item.Drawable != null)
             {
-                ((ImageView)item).Drawable.Dispose();
+                item.Drawable.Dispose();
             }
 
-            ((ImageView)item).SetImageDrawable(ResourceHelper.GetDrawable(iconResId));
+            item.SetImageDrawable(ResourceHelper.GetDrawable(iconResId));
         }
 
         /// <summary>
@@ -532,12 +532,12 @@ namespace SharedResources.HelperTools
             Drawable selectedDrawable = ConvertDrawableToSelected(iconResId);
             Drawable grayScaledDrawable = ConvertDrawableToGrayScale(iconResId);
             //dispose current drawable
-            if (((ImageView)item).Drawable != null)
+            if (item.Drawable != null)
             {
-                ((ImageView)item).Drawable.Dispose();
+                item.Drawable.Dispose();
             }
 
-            ((ImageView)item).SetImageDrawable(enabled ? (selected ? selectedDrawable : normalDrawable) : grayScaledDrawable);
+            item.SetImageDrawable(enabled ? (selected ? selectedDrawable : normalDrawable) : grayScaledDrawable);
         }
 
         public static Drawable ConvertDrawableToGrayScale(int iconResId)
