@@ -248,15 +248,9 @@ namespace PrayerTime
 			// directly from OnCreate could run before a window exists.
 			Window.DecorView.Post(() =>
 			{
-				Action showSecim1 = null;
-                showSecim1 = () =>
-                {
-                    ShowIlceSecimDialog();
-                };
-
 				if (SettingsHelper.IsFreshSetup())
 				{
-					showSecim1();
+					ShowIlceSecimDialog();
 					// The flag is cleared only after the dialog is opened, so on the first launch
 					// the selection is shown exactly once.
 					SettingsHelper.SetFreshSetup(false);
@@ -319,7 +313,6 @@ namespace PrayerTime
                         ilceKodu = items.First().IlceKodu;
                     }
 
-                    var tag = FindTabFragment<VakitTabFragment>(vakitTabFragmentTag);
                     SetIlceBilgi(ilceKodu);
                 }
             });

@@ -431,9 +431,8 @@ namespace SharedResources
                     sensorManager.RegisterListener(this, sensor, Android.Hardware.SensorDelay.Fastest);
                     result = true;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    var message = e.Message;
                 }
                 return result;
 

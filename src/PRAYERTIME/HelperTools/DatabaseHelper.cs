@@ -90,11 +90,10 @@ namespace PrayerTime.HelperTools
 					databaseStream.Close();
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				// Copy errors are swallowed; success is judged only by whether the database opens
 				// below. A partly written copy is removed so the next run copies it again.
-				var msg = ex.Message;
 				if (databaseStream != null)
 				{
 					databaseStream.Dispose();
