@@ -171,17 +171,17 @@ namespace PrayerTime
             var currentTab = (sender as ActionBar.Tab);
             var currentTag = currentTab.Tag.ToString();
             
-            var frmx = FragmentManager.FindFragmentByTag(currentTag);
-            if (frmx != null)
+            var fragment = FragmentManager.FindFragmentByTag(currentTag);
+            if (fragment != null)
             {
                 // A cached prayer-times fragment is not recreated when its tab is shown again, so
                 // its timer is restarted explicitly.
                 if (currentTag == vakitTabFragmentTag)
                 {
-                    (frmx as VakitTabFragment).ReloadTimer();
+                    (fragment as VakitTabFragment).ReloadTimer();
                 }
 
-                args.FragmentTransaction.Show(frmx);
+                args.FragmentTransaction.Show(fragment);
             }
             else
             {
@@ -189,20 +189,20 @@ namespace PrayerTime
                 // selections only show and hide that same instance.
                 if (currentTag == vakitTabFragmentTag)
                 {
-                    frmx = new VakitTabFragment();
+                    fragment = new VakitTabFragment();
                 }
                 else if (currentTag == tesbihTabFragmentTag)
                 {
-                    frmx = new TesbihTabFragment();
+                    fragment = new TesbihTabFragment();
                 }
                 else if (currentTag == kibleTabFragmentTag)
                 {
-                    frmx = new KibleTabFragment();
+                    fragment = new KibleTabFragment();
                 }
 
-                if (frmx != null)
+                if (fragment != null)
                 {
-                    args.FragmentTransaction.Add(Resource.Id.activityMain, frmx, currentTag);
+                    args.FragmentTransaction.Add(Resource.Id.activityMain, fragment, currentTag);
                 }
             }
 
@@ -214,10 +214,10 @@ namespace PrayerTime
             var currentTab = (sender as ActionBar.Tab);
             var currentTag = currentTab.Tag.ToString();
 
-            var frmx = FragmentManager.FindFragmentByTag(currentTag);
-            if (frmx != null)
+            var fragment = FragmentManager.FindFragmentByTag(currentTag);
+            if (fragment != null)
             {
-                args.FragmentTransaction.Hide(frmx);
+                args.FragmentTransaction.Hide(fragment);
             }
         }
 
@@ -235,8 +235,8 @@ namespace PrayerTime
                 if (tabTag == fragmentTag) break;
             }
 
-			var frmx = FragmentManager.FindFragmentByTag<T>(fragmentTagFind);
-            return frmx;
+			var fragment = FragmentManager.FindFragmentByTag<T>(fragmentTagFind);
+            return fragment;
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace PrayerTime
 
                 // On cancel, the setting changes only if the stored district was deleted from the
                 // list. In that case it falls back to the first remaining entry.
-                if (!items.Select(item2 => item2.IlceKodu).Contains(ilceKodu))
+                if (!items.Select(ilce => ilce.IlceKodu).Contains(ilceKodu))
                 {
                     if (items.Count > 0)
                     {
@@ -317,32 +317,32 @@ namespace PrayerTime
                 }
             });
 
-            var listView2 = dialog.FindViewById<ListView>(Resource.Id.ilceSecimDialog_listView);
-            listView2.SetMultiTag("Items", ilceListesi);
+            var ilceSecimListView = dialog.FindViewById<ListView>(Resource.Id.ilceSecimDialog_listView);
+            ilceSecimListView.SetMultiTag("Items", ilceListesi);
 
-            listView2.Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItemSingleChoice, ilceListesi.Select(item2 => item2.IlceAdi).ToList());
+            ilceSecimListView.Adapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItemSingleChoice, ilceListesi.Select(ilce => ilce.IlceAdi).ToList());
             
-            var ilceArray = ilceListesi.Select(item2 => item2.IlceKodu).ToList();
+            var ilceArray = ilceListesi.Select(ilce => ilce.IlceKodu).ToList();
             // ilceKodu can be OtomatikIlceKodu or a code that is no longer stored. The following
             // lines fall back to row 0 when IndexOf returns -1.
             var itemIndex = ilceArray.IndexOf(ilceKodu);
             // -1 geliyorsa Listelerde kayıtlı verilerde ilçe yok demektir. Bu durumda 0 indexe seçiyoruz.
-            listView2.SetItemChecked(itemIndex >= 0 ? itemIndex : 0, true);
+            ilceSecimListView.SetItemChecked(itemIndex >= 0 ? itemIndex : 0, true);
             // İşaretli item pozisyonunu scroilldan etkilenmemek için en üste alıyoruz
-            listView2.SetSelection(itemIndex >= 0 ? itemIndex : 0);
+            ilceSecimListView.SetSelection(itemIndex >= 0 ? itemIndex : 0);
             // Listedeki işaretliliği göstermek için
-            listView2.InvalidateViews();
+            ilceSecimListView.InvalidateViews();
 
 			// Düzenle butonu
             var updateButton = dialog.FindViewById<Button>(Resource.Id.ilceSecimDialog_guncelle_button);
             updateButton.Click += (object s, EventArgs e) =>
 			{
-				var itemIndex2 = listView2.CheckedItemPosition;
-                var items = listView2.GetMultiTag<List<IlceBilgi>>("Items");
+				var checkedIndex = ilceSecimListView.CheckedItemPosition;
+                var items = ilceSecimListView.GetMultiTag<List<IlceBilgi>>("Items");
 
-				if (itemIndex2 >= 0 && items.Count > 0)
+				if (checkedIndex >= 0 && items.Count > 0)
 				{
-					var ilceId = items[listView2.CheckedItemPosition].IlceKodu;
+					var ilceId = items[ilceSecimListView.CheckedItemPosition].IlceKodu;
 					// otomatik lokasyon değilse
 					if (ilceId > 0)
 					{
@@ -355,12 +355,12 @@ namespace PrayerTime
             var deleteButton = dialog.FindViewById<Button>(Resource.Id.ilceSecimDialog_sil_button);
             deleteButton.Click += (object s, EventArgs e) =>
 			{
-				var itemIndex2 = listView2.CheckedItemPosition;
-                var items = listView2.GetMultiTag<List<IlceBilgi>>("Items");
+				var checkedIndex = ilceSecimListView.CheckedItemPosition;
+                var items = ilceSecimListView.GetMultiTag<List<IlceBilgi>>("Items");
 
-				if (itemIndex2 >= 0 && items.Count > 0)
+				if (checkedIndex >= 0 && items.Count > 0)
 				{
-                    var item = items[listView2.CheckedItemPosition];
+                    var item = items[ilceSecimListView.CheckedItemPosition];
                     // otomatik lokasyon değilse
                     if (item.IlceKodu != IlceBilgi.OtomatikIlceKodu)
 					{
@@ -368,18 +368,18 @@ namespace PrayerTime
 
 						// The backing list and the adapter are both rebuilt so their positions
 						// stay aligned, because clicks index the list by adapter position.
-						items.RemoveAt(listView2.CheckedItemPosition);
-                        ((ArrayAdapter)listView2.Adapter).Clear();
-                        ((ArrayAdapter)listView2.Adapter).AddAll(items.Select(item2 => item2.IlceAdi).ToList());
+						items.RemoveAt(ilceSecimListView.CheckedItemPosition);
+                        ((ArrayAdapter)ilceSecimListView.Adapter).Clear();
+                        ((ArrayAdapter)ilceSecimListView.Adapter).AddAll(items.Select(ilce => ilce.IlceAdi).ToList());
 
                         // After a delete, the row above is checked; deleting row 0 keeps index 0.
                         // Example: deleting row 3 checks row 2.
-                        itemIndex2 = itemIndex2 > 0 ? itemIndex2 - 1 : itemIndex2;
-                        listView2.SetItemChecked(itemIndex2, true);
+                        checkedIndex = checkedIndex > 0 ? checkedIndex - 1 : checkedIndex;
+                        ilceSecimListView.SetItemChecked(checkedIndex, true);
 						// Yeni seçilen pozisyonun görtürlmesini sağlıyoruz. (Otomatik olarak en yukarı çeker)
-						listView2.SmoothScrollToPosition(itemIndex2);
+						ilceSecimListView.SmoothScrollToPosition(checkedIndex);
 						// Yeni ayarlanan check değerinin anlık olarak görüntülenmesini sağlıyoruz
-						listView2.InvalidateViews();
+						ilceSecimListView.InvalidateViews();
 					}
 				}
             };
@@ -389,32 +389,32 @@ namespace PrayerTime
             addButton.Click += (object s, EventArgs e) => 
 			{
                 var ilceEkleDialog = ScreenHelper.MakeIlceEkleDialog(this);
-                var listView3 = ilceEkleDialog.FindViewById<ListView>(Resource.Id.ilceEkleDialog_listView);
+                var ilceEkleListView = ilceEkleDialog.FindViewById<ListView>(Resource.Id.ilceEkleDialog_listView);
 
                 var simpleAdapter = new ArrayAdapter<string>(this, Android.Resource.Layout.SimpleListItem1, new List<string>());
-                listView3.Adapter = simpleAdapter;
+                ilceEkleListView.Adapter = simpleAdapter;
 
                 // Step counts the drill-down level: 1 is countries, 2 is cities and 3 is
                 // districts. Starting at 0, loading advances it to 1.
-                listView3.SetMultiTag("Step", 0);
-                FetchIlceEkleListItems(ilceEkleDialog, listView3, 1);
+                ilceEkleListView.SetMultiTag("Step", 0);
+                FetchIlceEkleListItems(ilceEkleDialog, ilceEkleListView, 1);
 
-                listView3.ItemClick += (object s2, AdapterView.ItemClickEventArgs e2) => 
+                ilceEkleListView.ItemClick += (object s2, AdapterView.ItemClickEventArgs e2) => 
 				{
-                    var step = listView3.GetMultiTag<int>("Step");
-                    var items = listView3.GetMultiTag<TextValueItem[]>("Items");
+                    var step = ilceEkleListView.GetMultiTag<int>("Step");
+                    var items = ilceEkleListView.GetMultiTag<TextValueItem[]>("Items");
 					
 					// Steps 1 and 2 load the next level from the clicked code. At step 3 the
 					// clicked code is the district itself and is added.
 					if (step <= 2)
 					{
                         var itemCode = items[e2.Position].Value;
-                        FetchIlceEkleListItems(ilceEkleDialog, listView3, step + 1, itemCode);
+                        FetchIlceEkleListItems(ilceEkleDialog, ilceEkleListView, step + 1, itemCode);
 					}
 					else
 					{
                         var itemCode = items[e2.Position].Value;
-                        AddIlceEkleItem(ilceEkleDialog, listView2, itemCode);
+                        AddIlceEkleItem(ilceEkleDialog, ilceSecimListView, itemCode);
 					}
 				};
 			};
@@ -527,14 +527,14 @@ namespace PrayerTime
                     // fetch leaves the previous level usable.
                     listView.SetMultiTag("Step", step);
                     ((ArrayAdapter)listView.Adapter).Clear();
-                    ((ArrayAdapter)listView.Adapter).AddAll(itemArray.Select(item2 => item2.Text).ToList());
+                    ((ArrayAdapter)listView.Adapter).AddAll(itemArray.Select(item => item.Text).ToList());
 					listView.SetMultiTag("Items", itemArray);
                     listView.InvalidateViews();
 
                     int selectedIndex = 0;
                     if (step == 1)
                     {
-                        var valueList = itemArray.Select(item2 => item2.Value).ToList();
+                        var valueList = itemArray.Select(item => item.Value).ToList();
                         // The country list opens scrolled to the entry whose value is 2. If that
                         // value is absent, IndexOf returns -1.
                         selectedIndex = valueList.IndexOf(2);
