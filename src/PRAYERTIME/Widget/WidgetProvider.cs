@@ -84,9 +84,9 @@ namespace PrayerTime.Widget
 		{
 			RemoteViews remoteViews = GetRemoteViews(context);
 
-			ComponentName watchWidget = new ComponentName(context, Java.Lang.Class.FromType(typeof(WidgetProvider)));
+			ComponentName thisWidget = new ComponentName(context, Java.Lang.Class.FromType(typeof(WidgetProvider)));
 			AppWidgetManager appWidgetManager = AppWidgetManager.GetInstance(context);
-			appWidgetManager.UpdateAppWidget(watchWidget, remoteViews);
+			appWidgetManager.UpdateAppWidget(thisWidget, remoteViews);
 		}
 
 		private static RemoteViews GetRemoteViews(Context context)
