@@ -235,8 +235,7 @@ namespace PrayerTime
                 if (tabTag == fragmentTag) break;
             }
 
-			var fragment = FragmentManager.FindFragmentByTag<T>(fragmentTagFind);
-            return fragment;
+			return FragmentManager.FindFragmentByTag<T>(fragmentTagFind);
         }
 
         /// <summary>
